@@ -1,0 +1,11 @@
+namespace OfficeToolPlus.Services.Interfaces
+{
+    public interface IPowerService
+    {
+        void LogOff();
+
+        void Reboot();
+
+        void Shutdown();
+    }
+}
