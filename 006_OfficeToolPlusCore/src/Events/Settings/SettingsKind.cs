@@ -12,6 +12,7 @@ namespace OfficeToolPlus.Core.Events.Settings
         Background = 4,
         Advanced = 5,
         LanguageFormat = 6,
-        Office = 7
+        Office = 7,
+        SaveSettings = 8
     }
 }
