@@ -1,0 +1,8 @@
+namespace OfficeToolPlus.Libraries.OpenFolderDialog
+{
+    public enum OpenFolderDialogResult
+    {
+        Ok,
+        Cancel
+    }
+}
