@@ -9,6 +9,7 @@ namespace OfficeToolPlus.Core.Events.PopMessage
         Info,
         Question,
         Warning,
-        Error
+        Error,
+        Success
     }
 }
