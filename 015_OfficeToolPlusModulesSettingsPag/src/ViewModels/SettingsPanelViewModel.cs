@@ -69,7 +69,7 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
             #region 窗体背景
             switch (ApplicationSettings.Background)
             {
-                case BackgroundType.None:
+                case BackgroundType.Off:
                     BackgroundIsOff = true;
                     break;
                 case BackgroundType.Blur:
@@ -81,7 +81,7 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
                 case BackgroundType.Bing:
                     BackgroundIsBing = true;
                     break;
-                case BackgroundType.Custom:
+                case BackgroundType.Local:
                     BackgroundIsLocal = true;
                     break;
             }
@@ -122,9 +122,9 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
                 ApplicationSettings.BackgroundPictureLink = null;
                 ApplicationSettings.BackgroundPicture = openFileDialog.FileName;
                 // Setting the type directly does not tick BackgroundIsLocal. That radio button
-                // reflects Custom only when the panel is rebuilt.
-                ApplicationSettings.Background = BackgroundType.Custom;
-                UpdateSettings(SettingsKind.BackgroundType);
+                // reflects Local only when the panel is rebuilt.
+                ApplicationSettings.Background = BackgroundType.Local;
+                UpdateSettings(SettingsKind.Background);
             }
         }
 
@@ -154,7 +154,7 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
         /// Swaps the language resource dictionaries. Index 0 holds the interface strings and index
         /// 1 holds product names.
         /// </summary>
-        private static void LanguageChanged(string language)
+        public static void LanguageChanged(string language)
         {
             foreach (ResourceDictionary dictionary in Application.Current.Resources.MergedDictionaries)
             {
@@ -233,9 +233,9 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
             set
             {
                 ApplicationSettings.AlwaysOnTop = value;
-                // Publishes the Transparency kind rather than a kind of its own, so listeners for
+                // Publishes the Display kind rather than a kind of its own, so listeners for
                 // that kind also handle always-on-top.
-                UpdateSettings(SettingsKind.Transparency);
+                UpdateSettings(SettingsKind.Display);
             }
         }
         #endregion
@@ -250,11 +250,11 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
                 // Unchecking a radio button also passes through this setter; only the newly
                 // checked option writes settings.
                 if (!value) return;
-                ApplicationSettings.Background = BackgroundType.None;
+                ApplicationSettings.Background = BackgroundType.Off;
                 ApplicationSettings.BackgroundPicture = null;
                 ApplicationSettings.BackgroundPictureInfo = null;
                 ApplicationSettings.BackgroundPictureLink = null;
-                UpdateSettings(SettingsKind.BackgroundType);
+                UpdateSettings(SettingsKind.Background);
             }
         }
 
@@ -269,7 +269,7 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
                 SetProperty(ref _backgroundIsBlur, value);
                 if (!value) return;
                 ApplicationSettings.Background = BackgroundType.Blur;
-                UpdateSettings(SettingsKind.BackgroundType);
+                UpdateSettings(SettingsKind.Background);
             }
         }
 
@@ -282,7 +282,7 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
                 SetProperty(ref _backgroundIsAcrylic, value);
                 if (!value) return;
                 ApplicationSettings.Background = BackgroundType.Acrylic;
-                UpdateSettings(SettingsKind.BackgroundType);
+                UpdateSettings(SettingsKind.Background);
             }
         }
 
@@ -294,12 +294,12 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
                 SetProperty(ref _backgroundIsBing, value);
                 if (!value) return;
                 ApplicationSettings.Background = BackgroundType.Bing;
-                UpdateSettings(SettingsKind.BackgroundType);
+                UpdateSettings(SettingsKind.Background);
             }
         }
 
         /// <summary>
-        /// Only mirrors the radio state. The Custom background is applied by
+        /// Only mirrors the radio state. The Local background is applied by
         /// ExecuteChooseBackgroundImage once a file has been picked.
         /// </summary>
         public bool BackgroundIsLocal
@@ -317,7 +317,7 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
             set
             {
                 ApplicationSettings.Transparency = value;
-                UpdateSettings(SettingsKind.Transparency);
+                UpdateSettings(SettingsKind.Display);
             }
         }
 
@@ -327,8 +327,8 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
             set
             {
                 ApplicationSettings.Blur = value;
-                // Blur changes are reported under the Transparency kind.
-                UpdateSettings(SettingsKind.Transparency);
+                // Blur changes are reported under the Display kind.
+                UpdateSettings(SettingsKind.Display);
             }
         }
         #endregion
@@ -340,7 +340,7 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
             set
             {
                 ApplicationSettings.LanguageDisplayFormat = value;
-                UpdateSettings(SettingsKind.LanguageDisplayFormat);
+                UpdateSettings(SettingsKind.LanguageFormat);
             }
         }
         #endregion
@@ -351,7 +351,7 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
             set
             {
                 ApplicationSettings.EnableAdvancedFeatures = value;
-                UpdateSettings(SettingsKind.EnableAdvancedFeatures);
+                UpdateSettings(SettingsKind.Advanced);
             }
         }
         #endregion
