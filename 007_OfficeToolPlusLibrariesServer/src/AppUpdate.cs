@@ -232,7 +232,7 @@ namespace OfficeToolPlus.Libraries.Server
                     }
                     if (File.Exists(path))
                     {
-                        HashChecker hashChecker = new HashChecker(path);
+                        Hash.HashChecker hashChecker = new Hash.HashChecker(path, Hash.HashKind.SHA256);
                         if (hashChecker.CheckVaule(filesList[i].FileHash))
                         {
                             filesList.Remove(updateFile);
@@ -339,7 +339,7 @@ namespace OfficeToolPlus.Libraries.Server
                         Directory.CreateDirectory(ApplicationSettings.TempDirectory.FullName + "\\" + updateFile.FilePath);
                     }
                     string text = ApplicationSettings.TempDirectory.FullName + "\\" + updateFile.FilePath + "\\" + updateFile.FileName;
-                    if (!File.Exists(text) || !new HashChecker(text).CheckVaule(updateFile.FileHash))
+                    if (!File.Exists(text) || !new Hash.HashChecker(text, Hash.HashKind.SHA256).CheckVaule(updateFile.FileHash))
                     {
                         FileStream destination = File.Create(text);
                         ServerRequest.DownloadFileAsync(new Uri(SourceLink + updateFile.FilePath + updateFile.FileName), destination).Wait();
@@ -362,7 +362,7 @@ namespace OfficeToolPlus.Libraries.Server
                 foreach (UpdateFile updateFile in filesList)
                 {
                     string text = ApplicationSettings.TempDirectory.FullName + "\\" + updateFile.FilePath + "\\" + updateFile.FileName;
-                    if (new HashChecker(text).CheckVaule(updateFile.FileHash))
+                    if (new Hash.HashChecker(text, Hash.HashKind.SHA256).CheckVaule(updateFile.FileHash))
                     {
                         if (!updateFile.IsMainModule)
                         {
