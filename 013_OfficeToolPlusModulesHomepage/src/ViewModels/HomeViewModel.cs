@@ -70,7 +70,7 @@ namespace OfficeToolPlus.Modules.Homepage.ViewModels
                     GreetingsText = String.Format(AppHelper.GetString("GreetingGoodMorning"), Environment.UserName);
                 }
             });
-            _ea.GetEvent<SettingsUpdatedEvent>().Subscribe(SettingsUpdated, p => p == SettingsKind.UiLanguage);
+            _ea.GetEvent<SettingsUpdatedEvent>().Subscribe(SettingsUpdated, p => p == SettingsKind.Language);
 
             GetUserPicture();
             GetContent();
@@ -394,15 +394,15 @@ namespace OfficeToolPlus.Modules.Homepage.ViewModels
 
                         if (!string.IsNullOrEmpty(appConfig.ImageLink))
                         {
-                            if (ApplicationSettings.Background == BackgroundType.DefaultImage ||
-                                ApplicationSettings.Background == BackgroundType.RandomImage)
+                            if (ApplicationSettings.Background == BackgroundType.Bing ||
+                                ApplicationSettings.Background == BackgroundType.Server)
                             {
-                                ApplicationSettings.Background = BackgroundType.RandomImage;
+                                ApplicationSettings.Background = BackgroundType.Server;
                                 ApplicationSettings.BackgroundPicture = appConfig.ImageLink;
                                 ApplicationSettings.BackgroundPictureInfo = appConfig.ImageSource;
                                 ApplicationSettings.BackgroundPictureLink = appConfig.ImageSourceLink;
 
-                                Application.Current.Dispatcher.Invoke(() => _ea.GetEvent<SettingsUpdatedEvent>().Publish(SettingsKind.WindowBackground));
+                                Application.Current.Dispatcher.Invoke(() => _ea.GetEvent<SettingsUpdatedEvent>().Publish(SettingsKind.Background));
                             }
                         }
 
