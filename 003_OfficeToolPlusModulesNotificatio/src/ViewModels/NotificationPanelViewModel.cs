@@ -59,7 +59,7 @@ namespace OfficeToolPlus.Modules.Notification.ViewModels
 
             // Only information and success messages close themselves. Errors and warnings stay
             // until the user closes them.
-            if (message.MessageKind == MessageIcon.Information || message.MessageKind == MessageIcon.Success)
+            if (message.MessageKind == MessageIcon.Info || message.MessageKind == MessageIcon.Success)
             {
                 ScheduleToRemove(message);
             }

@@ -149,7 +149,7 @@ namespace OfficeToolPlus.Modules.AboutPage.ViewModels
             {
                 // An AggregateException usually wraps the real error, so its inner exception's
                 // message is preferred.
-                _logger.LogMessage(Logger.LogLevel.Error, "Update", (t.Exception.InnerException ?? t.Exception).Message);
+                _logger.LogMessage(OfficeToolPlus.Libraries.StringLogger.Logger.LogLevel.Error, "Update", (t.Exception.InnerException ?? t.Exception).Message);
                 
                 _ea.GetEvent<PopMessageSentEvent>().Publish(new PopMessage
                 {
@@ -178,9 +178,9 @@ namespace OfficeToolPlus.Modules.AboutPage.ViewModels
                         // worker thread.
                         System.Windows.Application.Current.Dispatcher.Invoke(() =>
                         {
-                            _dialogService.ShowNotification(AppHelper.GetString("Message"), new MarkdownReader(updater.UpdateLog).GetParagraph(), NMessageIcon.Question, NButtons.OkCancel, NNormalButton.Ok, p =>
+                            _dialogService.ShowNotification(AppHelper.GetString("Message"), new MarkdownReader(updater.UpdateLog).GetParagraph(), NMessageIcon.Question, NButtons.YesNo, NNormalButton.Yes, p =>
                             {
-                                // Any result other than Yes, including Cancel, still applies the
+                                // Any result other than Yes, including No, still applies the
                                 // update, passing false.
                                 if (p.Result == Prism.Services.Dialogs.ButtonResult.Yes)
                                 {
@@ -207,7 +207,7 @@ namespace OfficeToolPlus.Modules.AboutPage.ViewModels
                     {
                         Caption = AppHelper.GetString("Message"),
                         Message = AppHelper.GetString("InfoUpdate"),
-                        MessageKind = PopMessageIcon.Default
+                        MessageKind = PopMessageIcon.None
                     });
                 }
             }

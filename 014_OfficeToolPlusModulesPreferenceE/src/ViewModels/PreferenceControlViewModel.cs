@@ -1,7 +1,9 @@
 using System.Collections.ObjectModel;
 using System.Windows;
 using OfficeToolPlus.Libraries.Office.Preference;
-using OfficeToolPlus.Libraries.Office.Preference.ValueKind;
+using OfficeToolPlus.Core.Base;
+using OfficeToolPlus.Core.Base.Preference;
+using InputKind = OfficeToolPlus.Core.Base.InputType;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Regions;
@@ -63,7 +65,7 @@ namespace OfficeToolPlus.Modules.PreferenceEditor.ViewModels
             if (navigationContext.Parameters["preference"] is PreferencePolicy preference)
             {
                 PreferenceData = preference;
-                switch (preference.InputKind)
+                switch (preference.InputType)
                 {
                     case InputKind.CheckBox:
                         PreferenceCaption = null;
@@ -92,12 +94,12 @@ namespace OfficeToolPlus.Modules.PreferenceEditor.ViewModels
                         PreferenceCaption = (preference.InputData as DropdownListType)!.Caption;
                         // Items are appended to the existing collection. Because KeepAlive is
                         // false, each view starts with an empty list.
-                        foreach (var item in (preference.InputData as DropdownListType)!.DropdownItems)
+                        foreach (var item in (preference.InputData as DropdownListType)!.KeyValues)
                         {
                             PreferenceDropdownItems.Add(new System.Windows.Controls.ComboBoxItem()
                             {
-                                Content = item.DisplayName,
-                                Tag = item.Value,
+                                Content = item.Value,
+                                Tag = item.Key,
                                 IsSelected = isSelected
                             });
                             isSelected = false;
@@ -234,15 +236,15 @@ namespace OfficeToolPlus.Modules.PreferenceEditor.ViewModels
         private void ExecuteApplyPreferenceSetting()
         {
             // ID and App come from the policy's Name and Application, and the registry value type
-            // from RValueKind. These fields are filled in whatever the input kind is.
+            // from RegType. These fields are filled in whatever the input kind is.
             PreferenceData preference = new PreferenceData()
             {
                 ID = PreferenceData.Name,
                 App = PreferenceData.Application,
-                RegistryType = PreferenceData.RValueKind
+                RegistryType = PreferenceData.RegType
             };
 
-            switch (PreferenceData.InputKind)
+            switch (PreferenceData.InputType)
             {
                 case InputKind.CheckBox:
                     preference.Key = PreferenceData.Key;

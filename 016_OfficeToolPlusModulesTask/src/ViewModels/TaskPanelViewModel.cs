@@ -47,12 +47,12 @@ namespace OfficeToolPlus.Modules.Task.ViewModels
         }
 
         /// <summary>
-        /// Add appends the message itself, so later Modify messages change that stored instance's
+        /// New appends the message itself, so later Exist messages change that stored instance's
         /// Message.
         /// </summary>
         private void ProcessTask(TaskMessage message)
         {
-            if (message.MessageKind == TaskMessageKind.Add)
+            if (message.MessageKind == TaskMessageKind.New)
             {
                 lock (TaskList)
                 {
@@ -61,7 +61,7 @@ namespace OfficeToolPlus.Modules.Task.ViewModels
                     Application.Current.Dispatcher!.Invoke(() => { TaskList.Add(message); });
                 }
             }
-            else if (message.MessageKind == TaskMessageKind.Modify)
+            else if (message.MessageKind == TaskMessageKind.Exist)
             {
                 lock (TaskList)
                 {
@@ -77,7 +77,7 @@ namespace OfficeToolPlus.Modules.Task.ViewModels
                     }
                 }
             }
-            else if (message.MessageKind == TaskMessageKind.Finish)
+            else if (message.MessageKind == TaskMessageKind.Completed)
             {
                 lock (TaskList)
                 {
