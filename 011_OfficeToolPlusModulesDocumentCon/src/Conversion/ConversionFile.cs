@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using OfficeApp = OfficeToolPlus.Core.Base.TargetApp;
 
 namespace OfficeToolPlus.Modules.DocumentConverter.Conversion;
 

@@ -3,6 +3,7 @@ using System.Windows;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Prism;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
@@ -18,6 +19,8 @@ using OfficeToolPlus.Modules.DocumentConverter.Conversion;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using GoogleAnalytics;
+using OfficeApp = OfficeToolPlus.Core.Base.TargetApp;
+using OpenFolderDialog = OfficeToolPlus.Libraries.OpenFolderDialog.OpenFolderDialog;
 
 namespace OfficeToolPlus.Modules.DocumentConverter.ViewModels;
 
@@ -444,7 +447,7 @@ public class DocumentConverterControlViewModel : BindableBase, INavigationAware,
             {
                 TaskID = "Task_ConvertDocument",
                 Message = AppHelper.GetString("Task_ConvertDocument"),
-                MessageKind = TaskMessageKind.Process
+                MessageKind = TaskMessageKind.New
             };
             SendTaskMessage(taskMessage);
             Task.Run(() =>
