@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace OfficeToolPlus.Views
+{
+    public partial class NotificationDialog : UserControl
+    {
+        public NotificationDialog()
+        {
+            InitializeComponent();
+        }
+    }
+}
