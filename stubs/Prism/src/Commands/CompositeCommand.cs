@@ -51,15 +51,6 @@ namespace Prism.Commands
 
         private void OnCommandChanged(object sender, EventArgs e) => RaiseCanExecuteChanged();
 
-        private void RaiseCanExecuteChanged()
-        {
-            EventHandler handler = CanExecuteChanged;
-            if (handler == null)
-                return;
-            if (_context != null)
-                _context.Post(_ => handler(this, EventArgs.Empty), null);
-            else
-                handler(this, EventArgs.Empty);
-        }
+        private void RaiseCanExecuteChanged() => DelegateCommandBase.Raise(_context, CanExecuteChanged, this);
     }
 }

@@ -32,15 +32,16 @@ namespace Prism.Commands
             }
         }
 
-        public void RaiseCanExecuteChanged()
+        public void RaiseCanExecuteChanged() => Raise(_context, CanExecuteChanged, this);
+
+        internal static void Raise(SynchronizationContext context, EventHandler handler, object sender)
         {
-            EventHandler handler = CanExecuteChanged;
             if (handler == null)
                 return;
-            if (_context != null)
-                _context.Post(_ => handler(this, EventArgs.Empty), null);
+            if (context != null)
+                context.Post(_ => handler(sender, EventArgs.Empty), null);
             else
-                handler(this, EventArgs.Empty);
+                handler(sender, EventArgs.Empty);
         }
 
         /// <summary>
