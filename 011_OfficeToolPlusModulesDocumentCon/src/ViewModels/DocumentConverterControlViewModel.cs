@@ -56,6 +56,7 @@ public class DocumentConverterControlViewModel : BindableBase, INavigationAware,
     public void OnNavigatedTo(NavigationContext navigationContext)
     {
         navigationService = navigationContext.NavigationService;
+        RaisePropertyChanged(nameof(CanGoBack));
 
         // Sends one screen view per navigation to this page, so returning here counts again.
         AnalyticsManager.Current.DefaultTracker.Send(HitBuilder.CreateScreenView("Convert").Build());
@@ -88,9 +89,9 @@ public class DocumentConverterControlViewModel : BindableBase, INavigationAware,
 
     /// <summary>
     /// Reads the journal of the navigation service captured in OnNavigatedTo; before the first
-    /// navigation it is null, so this getter throws.
+    /// navigation no service is known, so it is false.
     /// </summary>
-    public bool CanGoBack => navigationService.Journal.CanGoBack;
+    public bool CanGoBack => navigationService?.Journal.CanGoBack ?? false;
     public DelegateCommand GoBackCommand { get; private set; }
 
     private void GoBack()

@@ -92,8 +92,8 @@ namespace OfficeToolPlus.Modules.PreferenceEditor.ViewModels
                         // with an entry already picked.
                         bool isSelected = true;
                         PreferenceCaption = (preference.InputData as DropdownListType)!.Caption;
-                        // Items are appended to the existing collection. Because KeepAlive is
-                        // false, each view starts with an empty list.
+                        // A reused view keeps its list, so it is emptied before the items are added.
+                        PreferenceDropdownItems.Clear();
                         foreach (var item in (preference.InputData as DropdownListType)!.KeyValues)
                         {
                             PreferenceDropdownItems.Add(new System.Windows.Controls.ComboBoxItem()
