@@ -56,8 +56,6 @@ namespace OfficeToolPlus.ViewModels
         public DelegateCommand<string> CloseDialogCommand => _closeDialogCommand ??= new DelegateCommand<string>(button =>
             RequestClose?.Invoke(new DialogResult(Enum.Parse<ButtonResult>(button))));
 
-        public bool CanCloseDialog() => true;
-
         public void OnDialogClosed()
         {
         }

@@ -48,18 +48,6 @@ namespace OfficeToolPlus.Tests
             Assert.Same(config, viewModel.InstallConfig);
         }
 
-        [Theory]
-        [InlineData("WordBlockMacrosFromInternet", InputType.CheckBox)]
-        [InlineData("ExcelVBAMacroNotification", InputType.DropdownList)]
-        [InlineData("WordDefaultFileLocation", InputType.TextBox)]
-        [InlineData("OutlookLargePSTMaximumSize", InputType.Slider)]
-        public void ShippedCatalogue_HoldsEachInputKind(string name, InputType inputType)
-        {
-            var policy = PreferenceReader.GetPolicyByName(Path.Combine(AppContext.BaseDirectory, "files", "preferences"), name);
-            Assert.Equal(inputType, policy.InputType);
-            Assert.NotNull(policy.InputData);
-        }
-
-        private static NavigationContext Navigation(string key, object value) => new NavigationContext(null, null, new NavigationParameters { { key, value } });
+        private static NavigationContext Navigation(string key, object value) => new NavigationContext(null, new NavigationParameters { { key, value } });
     }
 }

@@ -15,15 +15,7 @@ namespace OfficeToolPlus.Tests
         private class FakeRegion : IRegion
         {
             public int RemoveAllCalls;
-            public string Name => "InputPanelRegion";
-            public IEnumerable<object> Views => Array.Empty<object>();
-            public IEnumerable<object> ActiveViews => Array.Empty<object>();
-            public IRegionNavigationService NavigationService => null;
-            public void Add(object view) { }
-            public void Remove(object view) { }
             public void RemoveAll() => RemoveAllCalls++;
-            public void Activate(object view) { }
-            public void Deactivate(object view) { }
         }
 
         private class FakeRegionManager : IRegionManager, IRegionCollection
@@ -42,7 +34,7 @@ namespace OfficeToolPlus.Tests
             var received = new List<string>();
             var vm = new PopInputPanelViewModel(regions);
             var parameters = new NavigationParameters { { "inputData", new InputData { Message = "Name?", Action = received.Add } } };
-            vm.OnNavigatedTo(new NavigationContext(null, new Uri("PopInputPanel", UriKind.Relative), parameters));
+            vm.OnNavigatedTo(new NavigationContext(null, parameters));
             vm.InputValue = typed;
             return (vm, regions, received);
         }
@@ -75,7 +67,7 @@ namespace OfficeToolPlus.Tests
         {
             var regions = new FakeRegionManager();
             var vm = new PopInputPanelViewModel(regions);
-            vm.OnNavigatedTo(new NavigationContext(null, new Uri("PopInputPanel", UriKind.Relative), null));
+            vm.OnNavigatedTo(new NavigationContext(null, null));
 
             vm.ConfirmCommand.Execute();
 

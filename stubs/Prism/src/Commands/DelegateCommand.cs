@@ -16,8 +16,6 @@ namespace Prism.Commands
 
         public void Execute() => _executeMethod();
 
-        public bool CanExecute() => _canExecuteMethod();
-
         /// <summary>
         /// The command can execute while the observed bool property is true; a change of that property
         /// raises CanExecuteChanged.
@@ -29,7 +27,7 @@ namespace Prism.Commands
             return this;
         }
 
-        protected override bool CanExecute(object parameter) => CanExecute();
+        protected override bool CanExecute(object parameter) => _canExecuteMethod();
 
         protected override void Execute(object parameter) => Execute();
     }

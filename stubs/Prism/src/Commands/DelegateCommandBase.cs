@@ -32,7 +32,7 @@ namespace Prism.Commands
             }
         }
 
-        public void RaiseCanExecuteChanged() => Raise(_context, CanExecuteChanged, this);
+        private void RaiseCanExecuteChanged() => Raise(_context, CanExecuteChanged, this);
 
         internal static void Raise(SynchronizationContext context, EventHandler handler, object sender)
         {

@@ -14,9 +14,7 @@ namespace Prism.Commands
 
         public void Execute(T parameter) => _executeMethod(parameter);
 
-        public bool CanExecute(T parameter) => true;
-
-        protected override bool CanExecute(object parameter) => CanExecute(parameter is T value ? value : default);
+        protected override bool CanExecute(object parameter) => true;
 
         protected override void Execute(object parameter) => Execute(parameter is T value ? value : default);
     }

@@ -30,15 +30,4 @@ namespace Prism.Events
     public abstract class EventBase
     {
     }
-
-    public enum ThreadOption
-    {
-        PublisherThread,
-        UIThread,
-        BackgroundThread
-    }
-
-    public class SubscriptionToken
-    {
-    }
 }

@@ -4,7 +4,7 @@ using Prism.Services.Dialogs;
 namespace Prism.Ioc
 {
     /// <summary>
-    /// A navigation target or dialog is registered under its type name unless a name is given.
+    /// A navigation target is registered under its type name, a dialog under the name given, else its type name.
     /// </summary>
     public interface IContainerRegistry
     {
@@ -12,11 +12,7 @@ namespace Prism.Ioc
 
         IContainerRegistry RegisterSingleton<TFrom, TTo>() where TTo : TFrom;
 
-        IContainerRegistry RegisterInstance<T>(T instance);
-
-        IContainerRegistry RegisterForNavigation<TView>(string name = null);
-
-        IContainerRegistry RegisterDialog<TView>(string name = null);
+        IContainerRegistry RegisterForNavigation<TView>();
 
         IContainerRegistry RegisterDialog<TView, TViewModel>(string name = null) where TViewModel : IDialogAware;
     }

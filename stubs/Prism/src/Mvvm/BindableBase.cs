@@ -1,5 +1,4 @@
 // Stand-in for the Prism library, written from this project's callers.
-using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -12,15 +11,9 @@ namespace Prism.Mvvm
 
         protected virtual bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
         {
-            return SetProperty(ref storage, value, null, propertyName);
-        }
-
-        protected virtual bool SetProperty<T>(ref T storage, T value, Action onChanged, [CallerMemberName] string propertyName = null)
-        {
             if (EqualityComparer<T>.Default.Equals(storage, value))
                 return false;
             storage = value;
-            onChanged?.Invoke();
             RaisePropertyChanged(propertyName);
             return true;
         }

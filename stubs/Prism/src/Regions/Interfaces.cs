@@ -1,6 +1,5 @@
 // Stand-in for the Prism library, written from this project's callers.
 using System;
-using System.Collections.Generic;
 
 namespace Prism.Regions
 {
@@ -22,41 +21,19 @@ namespace Prism.Regions
 
     public interface IRegion
     {
-        string Name { get; }
-
-        IEnumerable<object> Views { get; }
-
-        IEnumerable<object> ActiveViews { get; }
-
-        IRegionNavigationService NavigationService { get; }
-
-        void Add(object view);
-
-        void Remove(object view);
-
         void RemoveAll();
-
-        void Activate(object view);
-
-        void Deactivate(object view);
     }
 
     public interface IRegionNavigationService
     {
-        IRegion Region { get; }
-
         IRegionNavigationJournal Journal { get; }
 
         void RequestNavigate(string target);
-
-        void RequestNavigate(string target, NavigationParameters navigationParameters);
     }
 
     public interface IRegionNavigationJournal
     {
         bool CanGoBack { get; }
-
-        void GoBack();
 
         void Clear();
     }

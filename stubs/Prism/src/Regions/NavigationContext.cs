@@ -1,6 +1,5 @@
 // Stand-in for the Prism library, written from this project's callers.
 using Prism.Common;
-using System;
 
 namespace Prism.Regions
 {
@@ -10,16 +9,13 @@ namespace Prism.Regions
 
     public class NavigationContext
     {
-        public NavigationContext(IRegionNavigationService navigationService, Uri uri, NavigationParameters navigationParameters)
+        public NavigationContext(IRegionNavigationService navigationService, NavigationParameters navigationParameters)
         {
             NavigationService = navigationService;
-            Uri = uri;
             Parameters = navigationParameters ?? new NavigationParameters();
         }
 
         public IRegionNavigationService NavigationService { get; }
-
-        public Uri Uri { get; }
 
         public NavigationParameters Parameters { get; }
     }

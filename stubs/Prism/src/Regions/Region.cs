@@ -20,22 +20,19 @@ namespace Prism.Regions
         private readonly ObservableCollection<object> _views = new ObservableCollection<object>();
         private readonly List<object> _activeViews = new List<object>();
 
-        public Region(string name, DependencyObject host, UnityContainerExtension container)
+        public Region(DependencyObject host, UnityContainerExtension container)
         {
-            Name = name;
             _host = host;
             NavigationService = new RegionNavigationService(this, container);
             if (host is ItemsControl itemsControl)
                 itemsControl.ItemsSource = _views;
         }
 
-        public string Name { get; }
-
         public IEnumerable<object> Views => _views;
 
         public IEnumerable<object> ActiveViews => _activeViews;
 
-        public IRegionNavigationService NavigationService { get; }
+        public RegionNavigationService NavigationService { get; }
 
         private bool ShowsAll => _host is ItemsControl;
 

@@ -28,7 +28,9 @@ namespace Prism.Regions
 
         public IRegionCollection Regions => this;
 
-        public IRegion this[string regionName] =>
+        public IRegion this[string regionName] => Find(regionName);
+
+        private Region Find(string regionName) =>
             _regions.TryGetValue(regionName, out Region region)
                 ? region
                 : throw new KeyNotFoundException("The region '" + regionName + "' does not exist.");
@@ -53,7 +55,7 @@ namespace Prism.Regions
         public void RequestNavigate(string regionName, string source) => RequestNavigate(regionName, source, null);
 
         public void RequestNavigate(string regionName, string source, NavigationParameters navigationParameters) =>
-            this[regionName].NavigationService.RequestNavigate(source, navigationParameters);
+            Find(regionName).NavigationService.RequestNavigate(source, navigationParameters);
 
         private object CreateView(Type viewType) => _container.Resolve(viewType);
 
@@ -62,7 +64,7 @@ namespace Prism.Regions
             RegionManager manager = Current;
             if (manager == null || !(e.NewValue is string name))
                 return;
-            var region = new Region(name, d, manager._container);
+            var region = new Region(d, manager._container);
             manager._regions[name] = region;
             if (manager._pendingViews.Remove(name, out List<Type> pending))
                 pending.ForEach(t => region.Add(manager.CreateView(t)));

@@ -14,17 +14,15 @@ namespace Prism.Regions
     /// </summary>
     internal sealed class RegionNavigationService : IRegionNavigationService
     {
+        private readonly Region _region;
         private readonly UnityContainerExtension _container;
-        private readonly RegionNavigationJournal _journal;
+        private readonly RegionNavigationJournal _journal = new RegionNavigationJournal();
 
-        public RegionNavigationService(IRegion region, UnityContainerExtension container)
+        public RegionNavigationService(Region region, UnityContainerExtension container)
         {
-            Region = region;
+            _region = region;
             _container = container;
-            _journal = new RegionNavigationJournal(this);
         }
-
-        public IRegion Region { get; }
 
         public IRegionNavigationJournal Journal => _journal;
 
@@ -32,31 +30,25 @@ namespace Prism.Regions
 
         public void RequestNavigate(string target, NavigationParameters navigationParameters)
         {
-            navigationParameters ??= new NavigationParameters();
-            Navigate(target, navigationParameters, () => _journal.Record(target, navigationParameters));
-        }
-
-        internal void Navigate(string target, NavigationParameters navigationParameters, Action onNavigated)
-        {
-            var context = new NavigationContext(this, new Uri(target, UriKind.Relative), navigationParameters);
-            List<object> leaving = Region.ActiveViews.ToList();
+            var context = new NavigationContext(this, navigationParameters);
+            List<object> leaving = _region.ActiveViews.ToList();
             Confirm(leaving.SelectMany(ViewAndModel.Of<IConfirmNavigationRequest>).ToList(), 0, context, () =>
             {
                 Type viewType = _container.NavigationTargets.TryGetValue(target, out Type registered)
                     ? registered
                     : throw new InvalidOperationException("No view is registered for navigation as '" + target + "'.");
-                object view = Region.Views.FirstOrDefault(v => v.GetType() == viewType
+                object view = _region.Views.FirstOrDefault(v => v.GetType() == viewType
                     && ViewAndModel.Of<INavigationAware>(v).All(n => n.IsNavigationTarget(context)));
                 if (view == null)
                 {
                     view = _container.Resolve(viewType);
-                    Region.Add(view);
+                    _region.Add(view);
                 }
                 foreach (object left in leaving.Where(v => v != view))
                     foreach (INavigationAware aware in ViewAndModel.Of<INavigationAware>(left))
                         aware.OnNavigatedFrom(context);
-                Region.Activate(view);
-                onNavigated();
+                _region.Activate(view);
+                _journal.Record();
                 foreach (INavigationAware aware in ViewAndModel.Of<INavigationAware>(view))
                     aware.OnNavigatedTo(context);
             });
@@ -76,44 +68,17 @@ namespace Prism.Regions
     }
 
     /// <summary>
-    /// Back history of one region's navigation.
+    /// Back history of one region's navigation: each navigation after the first since the last Clear can
+    /// go back.
     /// </summary>
     internal sealed class RegionNavigationJournal : IRegionNavigationJournal
     {
-        private readonly RegionNavigationService _navigationService;
-        private readonly Stack<(string Target, NavigationParameters Parameters)> _back = new Stack<(string, NavigationParameters)>();
-        private (string Target, NavigationParameters Parameters)? _current;
+        private int _entries;
 
-        public RegionNavigationJournal(RegionNavigationService navigationService)
-        {
-            _navigationService = navigationService;
-        }
+        public bool CanGoBack => _entries > 1;
 
-        public bool CanGoBack => _back.Count > 0;
+        public void Clear() => _entries = 0;
 
-        public void GoBack()
-        {
-            if (!CanGoBack)
-                return;
-            var entry = _back.Peek();
-            _navigationService.Navigate(entry.Target, entry.Parameters, () =>
-            {
-                _back.Pop();
-                _current = entry;
-            });
-        }
-
-        public void Clear()
-        {
-            _back.Clear();
-            _current = null;
-        }
-
-        internal void Record(string target, NavigationParameters navigationParameters)
-        {
-            if (_current != null)
-                _back.Push(_current.Value);
-            _current = (target, navigationParameters);
-        }
+        internal void Record() => _entries++;
     }
 }

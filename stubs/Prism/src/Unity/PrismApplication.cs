@@ -40,7 +40,7 @@ namespace Prism.Unity
             modules.ForEach(m => m.RegisterTypes(container));
             modules.ForEach(m => m.OnInitialized(container));
             MainWindow = CreateShell();
-            OnInitialized();
+            MainWindow?.Show();
         }
 
         protected abstract Window CreateShell();
@@ -49,11 +49,6 @@ namespace Prism.Unity
 
         protected virtual void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
         {
-        }
-
-        protected virtual void OnInitialized()
-        {
-            MainWindow?.Show();
         }
     }
 }

@@ -32,28 +32,23 @@ namespace Prism.Unity
             return this;
         }
 
-        public IContainerRegistry RegisterInstance<T>(T instance)
+        public UnityContainerExtension RegisterInstance<T>(T instance)
         {
             _container.RegisterInstance(instance);
             return this;
         }
 
-        public IContainerRegistry RegisterForNavigation<TView>(string name = null)
+        public IContainerRegistry RegisterForNavigation<TView>()
         {
-            NavigationTargets[name ?? typeof(TView).Name] = typeof(TView);
-            return this;
-        }
-
-        public IContainerRegistry RegisterDialog<TView>(string name = null)
-        {
-            Dialogs[name ?? typeof(TView).Name] = typeof(TView);
+            NavigationTargets[typeof(TView).Name] = typeof(TView);
             return this;
         }
 
         public IContainerRegistry RegisterDialog<TView, TViewModel>(string name = null) where TViewModel : IDialogAware
         {
             ViewModelLocator.Register(typeof(TView), typeof(TViewModel));
-            return RegisterDialog<TView>(name);
+            Dialogs[name ?? typeof(TView).Name] = typeof(TView);
+            return this;
         }
 
         public object Resolve(Type type) => _container.Resolve(type);

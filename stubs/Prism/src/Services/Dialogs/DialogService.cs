@@ -10,8 +10,8 @@ namespace Prism.Services.Dialogs
 {
     /// <summary>
     /// Shows the view registered under the name in a modal window owned by the active (else main) window,
-    /// titled by its view model. RequestClose closes it with that result, any other close gives None;
-    /// CanCloseDialog can refuse either. Then OnDialogClosed and the callback.
+    /// titled by its view model. RequestClose closes it with that result, any other close gives None.
+    /// Then OnDialogClosed and the callback.
     /// </summary>
     internal sealed class DialogService : IDialogService
     {
@@ -47,13 +47,6 @@ namespace Prism.Services.Dialogs
             {
                 result = r;
                 window.Close();
-            };
-            window.Closing += (s, e) =>
-            {
-                if (dialogAware.CanCloseDialog())
-                    return;
-                e.Cancel = true;
-                result = null;
             };
             window.Closed += (s, e) =>
             {
