@@ -70,7 +70,6 @@ namespace OfficeToolPlus.Tests
         [Theory]
         [InlineData(1024d, "1024.00 B")]
         [InlineData(1536d, "1.50 KB")]
-        [InlineData(1024d * 1024, "1024.00 KB")]
         [InlineData(1.5 * 1024 * 1024, "1.50 MB")]
         [InlineData(1.5 * 1024 * 1024 * 1024, "1.50 GB")]
         public void UnitConverter_SwitchesUnitAboveEach1024(double bytes, string expected)

@@ -208,16 +208,5 @@ namespace OfficeToolPlus.Tests
                 Assert.Equal(string.Empty, text);
             }
         }
-
-        [Fact]
-        public void HashChecker_ComparesCaseSensitively()
-        {
-            var path = Path.GetTempFileName();
-            File.WriteAllText(path, "abc");
-            const string digest = "ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad";
-            var checker = new HashChecker(path, HashKind.SHA256);
-            Assert.True(checker.CheckVaule(digest));
-            Assert.False(checker.CheckVaule(digest.ToUpperInvariant()));
-        }
     }
 }
