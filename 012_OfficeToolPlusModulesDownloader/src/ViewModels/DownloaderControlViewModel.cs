@@ -14,6 +14,7 @@ using OfficeToolPlus.Modules.Downloader.Functions;
 using OfficeToolPlus.Modules.PopInputDialog.PopInputData;
 using OfficeToolPlus.Libraries.Server;
 using Prism.Commands;
+using Prism.Common;
 using Prism.Events;
 using Prism.Mvvm;
 using Prism.Regions;
