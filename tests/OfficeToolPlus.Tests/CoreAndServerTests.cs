@@ -13,7 +13,6 @@ using OfficeToolPlus.Core.Base;
 using OfficeToolPlus.Core.Base.Preference;
 using OfficeToolPlus.Core.Helper;
 using OfficeToolPlus.Libraries.Server;
-using OfficeToolPlus.Libraries.Server.Data;
 using Xunit;
 
 namespace OfficeToolPlus.Tests

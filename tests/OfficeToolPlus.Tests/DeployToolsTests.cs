@@ -1,10 +1,7 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using OfficeToolPlus.Core;
-using OfficeToolPlus.Core.Base;
 using OfficeToolPlus.Libraries.Office.Preference;
 using OfficeToolPlus.Libraries.Office.XML;
 using OfficeToolPlus.Modules.Deploy.ViewModels;
