@@ -28,8 +28,7 @@ namespace OfficeToolPlus.Core
                 AllowTrailingCommas = true
             };
             var text = File.ReadAllText(filePath);
-            // The JsonDocument is never disposed here.
-            var document = JsonDocument.Parse(text, options);
+            using var document = JsonDocument.Parse(text, options);
             var root = document.RootElement;
 
             if (root.TryGetProperty("policies", out var policies))
@@ -55,7 +54,7 @@ namespace OfficeToolPlus.Core
                     AllowTrailingCommas = true
                 };
                 var text = File.ReadAllText(filePath);
-                var document = JsonDocument.Parse(text, options);
+                using var document = JsonDocument.Parse(text, options);
                 var root = document.RootElement;
                 // Unlike Load, a missing "policies" property throws here.
                 var anyItem = root.GetProperty("policies");

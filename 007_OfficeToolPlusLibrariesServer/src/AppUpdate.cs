@@ -64,6 +64,7 @@ namespace OfficeToolPlus.Libraries.Server
             singleInstanceWatcher = new Mutex(true, "ApplicationUpdate", out flag);
             if (!flag)
             {
+                singleInstanceWatcher.Close();
                 throw new Exception("Task already running.");
             }
         }
@@ -341,9 +342,8 @@ namespace OfficeToolPlus.Libraries.Server
                     string text = ApplicationSettings.TempDirectory.FullName + "\\" + updateFile.FilePath + "\\" + updateFile.FileName;
                     if (!File.Exists(text) || !new Hash.HashChecker(text, Hash.HashKind.SHA256).CheckVaule(updateFile.FileHash))
                     {
-                        FileStream destination = File.Create(text);
-                        ServerRequest.DownloadFileAsync(new Uri(SourceLink + updateFile.FilePath + updateFile.FileName), destination).Wait();
-                        destination.Close();
+                        using (FileStream destination = File.Create(text))
+                            ServerRequest.DownloadFileAsync(new Uri(SourceLink + updateFile.FilePath + updateFile.FileName), destination).Wait();
                         if (updateFile.IsCompressed)
                         {
                             File.Move(text, ApplicationSettings.TempDirectory.FullName + "\\tmp.file", overwrite: true);

@@ -124,6 +124,8 @@ namespace OfficeToolPlus.Libraries.Server
                 // ResponseHeadersRead lets the body be streamed in chunks instead of buffered
                 // first.
                 using var response = await httpClient.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                // An error status throws before its page can be written into toStream as the file.
+                response.EnsureSuccessStatusCode();
 
                 if (progressCallback != null)
                 {

@@ -190,6 +190,20 @@ namespace OfficeToolPlus.Tests
         }
 
         [Fact]
+        public async Task DownloadFileAsync_ErrorStatusThrowsWithoutWriting()
+        {
+            using var listener = Listen(context =>
+            {
+                context.Response.StatusCode = 404;
+                context.Response.OutputStream.Write("Not found"u8);
+                context.Response.Close();
+            });
+            using var target = new MemoryStream();
+            await Assert.ThrowsAsync<HttpRequestException>(() => ServerRequest.DownloadFileAsync(new Uri(listener.Prefixes.Single()), target));
+            Assert.Equal(0, target.Length);
+        }
+
+        [Fact]
         public void GetStringFromWeb_ReturnsServedTextOrFalseOnTimeout()
         {
             using (var listener = Listen(context =>

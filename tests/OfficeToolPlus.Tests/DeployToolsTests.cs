@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -24,7 +23,7 @@ namespace OfficeToolPlus.Tests
             Assert.Null(address);
             listener.Stop();
             Assert.False(KMSHostChecker.Check(host, out _, out _));
-            Assert.Throws<FormatException>(() => KMSHostChecker.Check("127.0.0.1:port", out _, out _));
+            Assert.False(KMSHostChecker.Check("127.0.0.1:port", out _, out _));
         }
 
         [Fact]

@@ -162,8 +162,8 @@ namespace OfficeToolPlus.Modules.AboutPage.ViewModels
 
         private void CheckUpdateOperation()
         {
-            // The updater is disposed when this method returns, even while a release-notes dialog
-            // callback may still refer to it.
+            // The updater is disposed when this method returns, after the update that the
+            // release-notes dialog chose has been applied.
             using (var updater = new AppUpdate())
             {
                 if (updater.CheckUpdate())
@@ -174,6 +174,7 @@ namespace OfficeToolPlus.Modules.AboutPage.ViewModels
                     // otherwise the update is applied straight away.
                     if (updater.ShowLog && !updater.IsForced)
                     {
+                        Task applying = null;
                         // The dialog must be created on the UI thread, while this method runs on a
                         // worker thread.
                         System.Windows.Application.Current.Dispatcher.Invoke(() =>
@@ -186,14 +187,15 @@ namespace OfficeToolPlus.Modules.AboutPage.ViewModels
                                 {
                                     // Applying runs off the UI thread so the dialog callback
                                     // returns at once.
-                                    Task.Run((() => updater.ApplyUpdate(true)));
+                                    applying = Task.Run((() => updater.ApplyUpdate(true)));
                                 }
                                 else
                                 {
-                                    Task.Run((() => updater.ApplyUpdate(false)));
+                                    applying = Task.Run((() => updater.ApplyUpdate(false)));
                                 }
                             });
                         });
+                        applying?.Wait();
                     }
                     else
                     {

@@ -18,7 +18,7 @@ namespace OfficeToolPlus.Modules.Tools.Tool
             hostAddress = null;
             if (File.Exists(@"files\activate\vlmcs.exe"))
             {
-                var proc = new Process
+                using var proc = new Process
                 {
                     StartInfo =
                     {
@@ -69,9 +69,9 @@ namespace OfficeToolPlus.Modules.Tools.Tool
                 if (host.Contains(':'))
                 {
                     var parts = host.Split(":");
-                    // Only the first colon splits host from port; a non-numeric port makes
-                    // int.Parse throw.
-                    if (!Check(parts[0], int.Parse(parts[1])))
+                    // Only the first colon splits host from port; a non-numeric port part, as in
+                    // an IPv6 address, gives false.
+                    if (!int.TryParse(parts[1], out var port) || !Check(parts[0], port))
                     {
                         return false;
                     }

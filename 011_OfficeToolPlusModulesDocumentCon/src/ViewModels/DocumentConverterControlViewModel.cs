@@ -208,7 +208,7 @@ public class DocumentConverterControlViewModel : BindableBase, INavigationAware,
         RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
         try
         {
-            RegistryKey registyKey = hklm.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths", RegistryKeyPermissionCheck.ReadSubTree);
+            using RegistryKey registyKey = hklm.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths", RegistryKeyPermissionCheck.ReadSubTree);
             if (registyKey != null)
             {
                 string[] registryNames = registyKey.GetSubKeyNames();
@@ -441,9 +441,10 @@ public class DocumentConverterControlViewModel : BindableBase, INavigationAware,
         {
             ConvertStartVisibility = Visibility.Collapsed;
             ConvertCancelVisibility = Visibility.Visible;
-            // A new source per run; the continuation disposes it, so Cancel after a finished run
-            // calls Cancel on a disposed source.
+            // A new source per run; the run's continuation disposes its own source, so Cancel
+            // after a finished run calls Cancel on a disposed source.
             convertCancellationToken = new();
+            var runCancellation = convertCancellationToken;
             TaskMessage taskMessage = new()
             {
                 TaskID = "Task_ConvertDocument",
@@ -458,17 +459,19 @@ public class DocumentConverterControlViewModel : BindableBase, INavigationAware,
                 var wordFiles = ConvertFileList.Where(x => x.OfficeApp == OfficeApp.Word).ToList();
                 var pptFiles = ConvertFileList.Where(x => x.OfficeApp == OfficeApp.PowerPoint).ToList();
                 var xlsFiles = ConvertFileList.Where(x => x.OfficeApp == OfficeApp.Excel).ToList();
+                // The converters skip a file whose output already exists, so its source is kept.
+                var skippedFiles = ConvertFileList.Where(x => File.Exists(Path.ChangeExtension(x.FileInfo.FullName, x.NewFormat))).ToList();
                 if (wordFiles.Any())
                 {
-                    Converter.ConvertWordDocument(wordFiles, convertCancellationToken.Token);
+                    Converter.ConvertWordDocument(wordFiles, runCancellation.Token);
                 }
                 if (pptFiles.Any())
                 {
-                    Converter.ConvertPowerPointDocument(pptFiles, convertCancellationToken.Token);
+                    Converter.ConvertPowerPointDocument(pptFiles, runCancellation.Token);
                 }
                 if (xlsFiles.Any())
                 {
-                    Converter.ConvertExcelDocument(xlsFiles, convertCancellationToken.Token);
+                    Converter.ConvertExcelDocument(xlsFiles, runCancellation.Token);
                 }
                 // Success is judged by the output file existing next to the source; files whose
                 // output is missing stay in the list so the run can be repeated.
@@ -481,10 +484,10 @@ public class DocumentConverterControlViewModel : BindableBase, INavigationAware,
                     {
                         if (ConvertDeleteSourceFile)
                         {
-                            if (file.FileInfo.Exists)
+                            if (file.FileInfo.Exists && !skippedFiles.Contains(file))
                             {
-                                // The source is deleted only when its converted output is found,
-                                // never for a file that failed.
+                                // The source is deleted only when this run wrote its output, never
+                                // for a file that failed or was skipped.
                                 file.FileInfo.Delete();
                             }
                         }
@@ -496,7 +499,7 @@ public class DocumentConverterControlViewModel : BindableBase, INavigationAware,
                         }));
                     }
                 }
-            }, convertCancellationToken.Token).ContinueWith(t =>
+            }, runCancellation.Token).ContinueWith(t =>
             {
                 taskMessage.MessageKind = TaskMessageKind.Completed;
                 SendTaskMessage(taskMessage);
@@ -514,7 +517,7 @@ public class DocumentConverterControlViewModel : BindableBase, INavigationAware,
                     SendPopMessage(AppHelper.GetString("Error"), (t.Exception.InnerException ?? t.Exception).Message, PopMessageIcon.Error);
                     AnalyticsManager.Current.DefaultTracker.Send(HitBuilder.CreateCustomEvent("Document", "Convert", "Failed").Build());
                 }
-                convertCancellationToken.Dispose();
+                runCancellation.Dispose();
             });
         }
     }

@@ -149,9 +149,10 @@ namespace OfficeToolPlus.Modules.Downloader.ViewModels
 
             if (navigationContext.Parameters["fileInfo"] is List<DownloadInfo> fileInfo)
             {
+                // The queue grows under the lock that the worker thread reads it with.
                 if (DownloadInfos.Count == 0)
                 {
-                    DownloadInfos.AddRange(fileInfo);
+                    lock (DownloadInfos) DownloadInfos.AddRange(fileInfo);
                 }
                 else
                 {
@@ -162,7 +163,7 @@ namespace OfficeToolPlus.Modules.Downloader.ViewModels
                         // treated as a duplicate and skipped.
                         if (!DownloadInfos.Exists(p => p.DownloadLink.Equals(item.DownloadLink, StringComparison.OrdinalIgnoreCase)))
                         {
-                            DownloadInfos.Add(item);
+                            lock (DownloadInfos) DownloadInfos.Add(item);
                             count++;
                         }
                     }
@@ -295,7 +296,8 @@ namespace OfficeToolPlus.Modules.Downloader.ViewModels
                         // downloaded.
                         for (var i = 0; i < DownloadInfos.Count; i++)
                         {
-                            var item = DownloadInfos[i];
+                            DownloadInfo item;
+                            lock (DownloadInfos) item = DownloadInfos[i];
 
                             _thunderTask = XLService.CreateTask(new DownTaskParam
                             {
@@ -427,7 +429,8 @@ namespace OfficeToolPlus.Modules.Downloader.ViewModels
                             break;
                         }
 
-                        var item = DownloadInfos[i];
+                        DownloadInfo item;
+                        lock (DownloadInfos) item = DownloadInfos[i];
 
                         DownloadFileName = $"{item.FileName} ({i + 1}/{DownloadInfos.Count})";
                         ProgressState = TaskbarItemProgressState.Normal;
@@ -478,6 +481,8 @@ namespace OfficeToolPlus.Modules.Downloader.ViewModels
                 }
                 else if (t.Status == TaskStatus.Faulted)
                 {
+                    // A failed accelerator task or start ends the body without closing the engine.
+                    if (engine == DownloadEngine.Thunder) XLService.Close();
                     SendDownloadFinishedEvent(false);
                     // The message comes from the first inner exception, which is the one thrown in
                     // the body.

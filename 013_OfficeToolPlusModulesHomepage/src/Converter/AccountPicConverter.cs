@@ -8,7 +8,7 @@ namespace OfficeToolPlus.Modules.Homepage.Converter
     {
         public static BitmapImage GetImage448(String filePath)
         {
-            var fs = new FileStream(filePath, FileMode.Open);
+            var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             long nPosition = Seek(fs, "JFIF", 100);
 
             if (nPosition < 0)

@@ -36,6 +36,7 @@ namespace OfficeToolPlus.Modules.Homepage.ViewModels
         private readonly IDialogService _dialogService;
         private readonly IEventAggregator _ea;
         private readonly ITaskScheduleService _taskScheduleService;
+        private static readonly Type[] RemoteResourceTypes = { typeof(ResourceDictionary), typeof(string), typeof(System.Windows.Media.SolidColorBrush), typeof(System.Windows.Media.Color) };
 
         public HomeViewModel(IRegionManager regionManager, IDialogService dialogService, IEventAggregator ea, ITaskScheduleService taskScheduleService)
         {
@@ -435,7 +436,23 @@ namespace OfficeToolPlus.Modules.Homepage.ViewModels
                                     ServerRequest.DownloadFileAsync(new Uri(appConfig.OnlineResouce), remoteStream).Wait();
                                     remoteStream.Position = 0;
 
-                                    remoteResourceDic = XamlReader.Load(remoteStream) as ResourceDictionary;
+                                    // Only keyed strings and brushes are taken, as the application's own
+                                    // dictionaries hold; any other type, markup extension, directive or
+                                    // dictionary member stops the load before an object is created.
+                                    var remoteNodes = new System.Xaml.XamlXmlReader(remoteStream, XamlReader.GetWpfSchemaContext());
+                                    var checkedNodes = new System.Xaml.XamlNodeList(remoteNodes.SchemaContext);
+                                    while (remoteNodes.Read())
+                                    {
+                                        if (remoteNodes.NodeType == System.Xaml.XamlNodeType.StartObject && Array.IndexOf(RemoteResourceTypes, remoteNodes.Type.UnderlyingType) < 0 ||
+                                            remoteNodes.NodeType == System.Xaml.XamlNodeType.StartMember && (remoteNodes.Member.IsDirective
+                                                ? remoteNodes.Member != System.Xaml.XamlLanguage.Key && remoteNodes.Member != System.Xaml.XamlLanguage.Items && remoteNodes.Member != System.Xaml.XamlLanguage.Initialization
+                                                : remoteNodes.Member.DeclaringType.UnderlyingType == typeof(ResourceDictionary)))
+                                            throw new XamlParseException("Remote resource holds more than strings and brushes.");
+                                        checkedNodes.Writer.WriteNode(remoteNodes);
+                                    }
+                                    checkedNodes.Writer.Close();
+
+                                    remoteResourceDic = XamlReader.Load(checkedNodes.GetReader()) as ResourceDictionary;
 
                                     Application.Current.Dispatcher.Invoke(() =>
                                     {

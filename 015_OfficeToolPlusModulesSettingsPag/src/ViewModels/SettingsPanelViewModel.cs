@@ -121,9 +121,9 @@ namespace OfficeToolPlus.Modules.SettingsPage.ViewModels
                 ApplicationSettings.BackgroundPictureInfo = null;
                 ApplicationSettings.BackgroundPictureLink = null;
                 ApplicationSettings.BackgroundPicture = openFileDialog.FileName;
-                // Setting the type directly does not tick BackgroundIsLocal. That radio button
-                // reflects Local only when the panel is rebuilt.
+                // The Local radio button is ticked too, so the option checked before is cleared.
                 ApplicationSettings.Background = BackgroundType.Local;
+                BackgroundIsLocal = true;
                 UpdateSettings(SettingsKind.Background);
             }
         }
