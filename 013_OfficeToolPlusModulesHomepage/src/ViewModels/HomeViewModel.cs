@@ -37,6 +37,7 @@ namespace OfficeToolPlus.Modules.Homepage.ViewModels
         private readonly IEventAggregator _ea;
         private readonly ITaskScheduleService _taskScheduleService;
         private static readonly Type[] RemoteResourceTypes = { typeof(ResourceDictionary), typeof(string), typeof(System.Windows.Media.SolidColorBrush), typeof(System.Windows.Media.Color) };
+        private static readonly System.Xaml.XamlDirective[] RemoteResourceDirectives = { System.Xaml.XamlLanguage.Key, System.Xaml.XamlLanguage.Items, System.Xaml.XamlLanguage.Initialization };
 
         public HomeViewModel(IRegionManager regionManager, IDialogService dialogService, IEventAggregator ea, ITaskScheduleService taskScheduleService)
         {
@@ -445,7 +446,7 @@ namespace OfficeToolPlus.Modules.Homepage.ViewModels
                                     {
                                         if (remoteNodes.NodeType == System.Xaml.XamlNodeType.StartObject && Array.IndexOf(RemoteResourceTypes, remoteNodes.Type.UnderlyingType) < 0 ||
                                             remoteNodes.NodeType == System.Xaml.XamlNodeType.StartMember && (remoteNodes.Member.IsDirective
-                                                ? remoteNodes.Member != System.Xaml.XamlLanguage.Key && remoteNodes.Member != System.Xaml.XamlLanguage.Items && remoteNodes.Member != System.Xaml.XamlLanguage.Initialization
+                                                ? Array.IndexOf(RemoteResourceDirectives, remoteNodes.Member) < 0
                                                 : remoteNodes.Member.DeclaringType.UnderlyingType == typeof(ResourceDictionary)))
                                             throw new XamlParseException("Remote resource holds more than strings and brushes.");
                                         checkedNodes.Writer.WriteNode(remoteNodes);
