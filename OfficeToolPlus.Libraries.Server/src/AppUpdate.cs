@@ -60,9 +60,9 @@ namespace OfficeToolPlus.Libraries.Server
 
         public AppUpdate()
         {
-            bool flag;
-            singleInstanceWatcher = new Mutex(true, "ApplicationUpdate", out flag);
-            if (!flag)
+            bool createdNew;
+            singleInstanceWatcher = new Mutex(true, "ApplicationUpdate", out createdNew);
+            if (!createdNew)
             {
                 singleInstanceWatcher.Close();
                 throw new Exception("Task already running.");
@@ -75,100 +75,99 @@ namespace OfficeToolPlus.Libraries.Server
             {
                 while (enumerator.MoveNext())
                 {
-                    string xmlString = enumerator.Current;
-                    if (!ServerRequest.GetStringFromWeb(xmlString, out string resultStr, 10000) || string.IsNullOrEmpty(resultStr))
+                    string server = enumerator.Current;
+                    if (!ServerRequest.GetStringFromWeb(server, out string resultStr, 10000) || string.IsNullOrEmpty(resultStr))
                     {
                         continue;
                     }
-                    string empty = string.Empty;
-                    string empty2 = string.Empty;
+                    string language = string.Empty;
+                    string uri = string.Empty;
                     XElement xElement = XElement.Load(new StringReader(resultStr));
-                    using (IEnumerator<XElement> enumerator2 = (from el in xElement.Elements("Update")
+                    using (IEnumerator<XElement> updates = (from el in xElement.Elements("Update")
                                                                 select el).GetEnumerator())
                     {
-                        while (enumerator2.MoveNext())
+                        while (updates.MoveNext())
                         {
-                            using IEnumerator<XAttribute> enumerator3 = enumerator2.Current.Attributes().GetEnumerator();
-                            while (enumerator3.MoveNext())
+                            using IEnumerator<XAttribute> attributes = updates.Current.Attributes().GetEnumerator();
+                            while (attributes.MoveNext())
                             {
-                                XAttribute current2 = enumerator3.Current;
-                                if (current2.Name.ToString().Equals("Enabled", StringComparison.OrdinalIgnoreCase))
+                                XAttribute attribute = attributes.Current;
+                                if (attribute.Name.ToString().Equals("Enabled", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    if (Convert.ToBoolean(current2.Value))
+                                    if (Convert.ToBoolean(attribute.Value))
                                     {
                                         continue;
                                     }
                                     UpdateServerType = ServerType.Unknown;
                                     break;
                                 }
-                                if (current2.Name.ToString().Equals("Forced", StringComparison.OrdinalIgnoreCase))
+                                if (attribute.Name.ToString().Equals("Forced", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    IsForced = Convert.ToBoolean(current2.Value);
+                                    IsForced = Convert.ToBoolean(attribute.Value);
                                 }
-                                else if (current2.Name.ToString().Equals("Type", StringComparison.OrdinalIgnoreCase))
+                                else if (attribute.Name.ToString().Equals("Type", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    UpdateServerType = (ServerType)Enum.Parse(typeof(ServerType), current2.Value);
+                                    UpdateServerType = (ServerType)Enum.Parse(typeof(ServerType), attribute.Value);
                                 }
-                                else if (current2.Name.ToString().Equals("Version", StringComparison.OrdinalIgnoreCase))
+                                else if (attribute.Name.ToString().Equals("Version", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    NewVersion = current2.Value;
+                                    NewVersion = attribute.Value;
                                 }
-                                else if (current2.Name.ToString().Equals("Uri", StringComparison.OrdinalIgnoreCase))
+                                else if (attribute.Name.ToString().Equals("Uri", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    empty2 = current2.Value;
+                                    uri = attribute.Value;
                                 }
-                                else if (current2.Name.ToString().Equals("FileName", StringComparison.OrdinalIgnoreCase))
+                                else if (attribute.Name.ToString().Equals("FileName", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    UpdateLink = string.Format(empty2, current2.Value);
+                                    UpdateLink = string.Format(uri, attribute.Value);
                                 }
-                                else if (current2.Name.ToString().Equals("FilePath", StringComparison.OrdinalIgnoreCase))
+                                else if (attribute.Name.ToString().Equals("FilePath", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    SourceLink = string.Format(empty2, current2.Value);
+                                    SourceLink = string.Format(uri, attribute.Value);
                                 }
                             }
                         }
                     }
                     if (UpdateServerType == ServerType.GitHub)
                     {
-                        UpdateLink = empty2;
+                        UpdateLink = uri;
                         break;
                     }
                     if (UpdateServerType == ServerType.Web)
                     {
-                        UpdateLink = empty2;
+                        UpdateLink = uri;
                     }
-                    ServerType updateServerType = UpdateServerType;
-                    if (updateServerType == ServerType.Server || updateServerType == ServerType.Web)
+                    if (UpdateServerType == ServerType.Server || UpdateServerType == ServerType.Web)
                     {
-                        using (IEnumerator<XElement> enumerator4 = (from el in xElement.Elements("Server")
+                        using (IEnumerator<XElement> serverElements = (from el in xElement.Elements("Server")
                                                                     select el).GetEnumerator())
                         {
-                            while (enumerator4.MoveNext())
+                            while (serverElements.MoveNext())
                             {
-                                using (IEnumerator<XElement> enumerator5 = (from p in enumerator4.Current.Elements("Language")
+                                using (IEnumerator<XElement> languages = (from p in serverElements.Current.Elements("Language")
                                                                             where p.Attribute("ID").Value.Equals(AppHelper.GetString("Culture"), StringComparison.OrdinalIgnoreCase)
                                                                             select p).GetEnumerator())
                                 {
-                                    while (enumerator5.MoveNext())
+                                    while (languages.MoveNext())
                                     {
-                                        empty = enumerator5.Current.Attribute("ID").Value;
+                                        language = languages.Current.Attribute("ID").Value;
                                     }
                                 }
-                                using IEnumerator<XAttribute> enumerator6 = enumerator4.Current.Attributes().GetEnumerator();
-                                while (enumerator6.MoveNext())
+                                using IEnumerator<XAttribute> attributes = serverElements.Current.Attributes().GetEnumerator();
+                                while (attributes.MoveNext())
                                 {
-                                    XAttribute current3 = enumerator6.Current;
-                                    if (current3.Name.ToString().Equals("Fallback", StringComparison.OrdinalIgnoreCase) && string.IsNullOrEmpty(empty))
+                                    XAttribute attribute = attributes.Current;
+                                    if (attribute.Name.ToString().Equals("Fallback", StringComparison.OrdinalIgnoreCase) && string.IsNullOrEmpty(language))
                                     {
-                                        empty = current3.Value;
+                                        language = attribute.Value;
                                     }
-                                    else if (current3.Name.ToString().Equals("Uri", StringComparison.OrdinalIgnoreCase))
+                                    else if (attribute.Name.ToString().Equals("Uri", StringComparison.OrdinalIgnoreCase))
                                     {
-                                        empty2 = current3.Value;
+                                        uri = attribute.Value;
                                     }
-                                    else if (current3.Name.ToString().Equals("LogName", StringComparison.OrdinalIgnoreCase))
+                                    else if (attribute.Name.ToString().Equals("LogName", StringComparison.OrdinalIgnoreCase))
                                     {
-                                        UpdateLogUrl = string.Format(empty2, empty, current3.Value);
+                                        UpdateLogUrl = string.Format(uri, language, attribute.Value);
                                     }
                                 }
                             }
@@ -262,51 +261,51 @@ namespace OfficeToolPlus.Libraries.Server
             }
             if (UpdateServerType == ServerType.GitHub)
             {
-                string text = string.Empty;
-                string text2 = string.Empty;
-                string text3 = string.Empty;
-                bool flag = false;
-                bool flag2 = false;
+                string tagName = string.Empty;
+                string htmlUrl = string.Empty;
+                string publishedAt = string.Empty;
+                bool isDraft = false;
+                bool isPrerelease = false;
                 JsonDocumentOptions options = new JsonDocumentOptions
                 {
                     AllowTrailingCommas = true
                 };
-                using WebClient webClient2 = new WebClient();
-                webClient2.Encoding = Encoding.UTF8;
-                webClient2.Headers.Add("User-Agent", "request");
-                using (JsonElement.ObjectEnumerator objectEnumerator = JsonDocument.Parse(webClient2.DownloadString(UpdateLink), options).RootElement.EnumerateObject())
+                using WebClient webClient = new WebClient();
+                webClient.Encoding = Encoding.UTF8;
+                webClient.Headers.Add("User-Agent", "request");
+                using (JsonElement.ObjectEnumerator objectEnumerator = JsonDocument.Parse(webClient.DownloadString(UpdateLink), options).RootElement.EnumerateObject())
                 {
                     while (objectEnumerator.MoveNext())
                     {
-                        JsonProperty current4 = objectEnumerator.Current;
-                        if (current4.NameEquals("tag_name"))
+                        JsonProperty property = objectEnumerator.Current;
+                        if (property.NameEquals("tag_name"))
                         {
-                            text = current4.Value.GetString();
+                            tagName = property.Value.GetString();
                         }
-                        else if (current4.NameEquals("html_url"))
+                        else if (property.NameEquals("html_url"))
                         {
-                            text2 = current4.Value.GetString();
+                            htmlUrl = property.Value.GetString();
                         }
-                        else if (current4.NameEquals("draft"))
+                        else if (property.NameEquals("draft"))
                         {
-                            flag = current4.Value.GetBoolean();
+                            isDraft = property.Value.GetBoolean();
                         }
-                        else if (current4.NameEquals("prerelease"))
+                        else if (property.NameEquals("prerelease"))
                         {
-                            flag2 = current4.Value.GetBoolean();
+                            isPrerelease = property.Value.GetBoolean();
                         }
-                        else if (current4.NameEquals("published_at"))
+                        else if (property.NameEquals("published_at"))
                         {
-                            text3 = current4.Value.GetDateTime().ToString();
+                            publishedAt = property.Value.GetDateTime().ToString();
                         }
                     }
                 }
-                webClient2.Dispose();
-                if (!flag && !flag2 && Application.ResourceAssembly.GetName().Version.CompareTo(new Version(text)) < 0)
+                webClient.Dispose();
+                if (!isDraft && !isPrerelease && Application.ResourceAssembly.GetName().Version.CompareTo(new Version(tagName)) < 0)
                 {
-                    SourceLink = text2;
+                    SourceLink = htmlUrl;
                     ShowLog = true;
-                    UpdateLog = $"{AppHelper.GetString("Version")} {Application.ResourceAssembly.GetName().Version} -> {text}\n{AppHelper.GetString("CheckVersionCreatedTimeUTC")} {text3}\n\n{AppHelper.GetString("QuesUpdateAvailable")}";
+                    UpdateLog = $"{AppHelper.GetString("Version")} {Application.ResourceAssembly.GetName().Version} -> {tagName}\n{AppHelper.GetString("CheckVersionCreatedTimeUTC")} {publishedAt}\n\n{AppHelper.GetString("QuesUpdateAvailable")}";
                     return true;
                 }
                 return false;
@@ -339,14 +338,14 @@ namespace OfficeToolPlus.Libraries.Server
                     {
                         Directory.CreateDirectory(ApplicationSettings.TempDirectory.FullName + "\\" + updateFile.FilePath);
                     }
-                    string text = ApplicationSettings.TempDirectory.FullName + "\\" + updateFile.FilePath + "\\" + updateFile.FileName;
-                    if (!File.Exists(text) || !new Hash.HashChecker(text, Hash.HashKind.SHA256).CheckVaule(updateFile.FileHash))
+                    string tempFile = ApplicationSettings.TempDirectory.FullName + "\\" + updateFile.FilePath + "\\" + updateFile.FileName;
+                    if (!File.Exists(tempFile) || !new Hash.HashChecker(tempFile, Hash.HashKind.SHA256).CheckVaule(updateFile.FileHash))
                     {
-                        using (FileStream destination = File.Create(text))
+                        using (FileStream destination = File.Create(tempFile))
                             ServerRequest.DownloadFileAsync(new Uri(SourceLink + updateFile.FilePath + updateFile.FileName), destination).Wait();
                         if (updateFile.IsCompressed)
                         {
-                            File.Move(text, ApplicationSettings.TempDirectory.FullName + "\\tmp.file", overwrite: true);
+                            File.Move(tempFile, ApplicationSettings.TempDirectory.FullName + "\\tmp.file", overwrite: true);
                             ZipFile.ExtractToDirectory(ApplicationSettings.TempDirectory.FullName + "\\tmp.file", ApplicationSettings.TempDirectory.FullName + "\\" + updateFile.FilePath);
                             File.Delete(ApplicationSettings.TempDirectory.FullName + "\\tmp.file");
                         }
@@ -361,22 +360,22 @@ namespace OfficeToolPlus.Libraries.Server
             {
                 foreach (UpdateFile updateFile in filesList)
                 {
-                    string text = ApplicationSettings.TempDirectory.FullName + "\\" + updateFile.FilePath + "\\" + updateFile.FileName;
-                    if (new Hash.HashChecker(text, Hash.HashKind.SHA256).CheckVaule(updateFile.FileHash))
+                    string tempFile = ApplicationSettings.TempDirectory.FullName + "\\" + updateFile.FilePath + "\\" + updateFile.FileName;
+                    if (new Hash.HashChecker(tempFile, Hash.HashKind.SHA256).CheckVaule(updateFile.FileHash))
                     {
                         if (!updateFile.IsMainModule)
                         {
-                            File.Move(text, updateFile.FilePath + updateFile.FileName, overwrite: true);
+                            File.Move(tempFile, updateFile.FilePath + updateFile.FileName, overwrite: true);
                         }
                         else if (restart)
                         {
-                            Process.Start(text, "/UpdateFile \"" + Process.GetCurrentProcess().MainModule.FileName + "\" /UpdatePath \"" + Directory.GetCurrentDirectory() + "\"");
+                            Process.Start(tempFile, "/UpdateFile \"" + Process.GetCurrentProcess().MainModule.FileName + "\" /UpdatePath \"" + Directory.GetCurrentDirectory() + "\"");
                         }
                     }
                     else
                     {
                         stringLogger.LogMessage(OfficeToolPlus.Libraries.StringLogger.Logger.LogLevel.Warning, "Update", "Hash value check failure. File: " + updateFile.FileName + ", hash: " + updateFile.FileHash);
-                        File.Delete(text);
+                        File.Delete(tempFile);
                     }
                 }
                 return;
@@ -394,12 +393,12 @@ namespace OfficeToolPlus.Libraries.Server
                 }
                 else if (UpdateServerType == ServerType.Web)
                 {
-                    ProcessStartInfo startInfo2 = new ProcessStartInfo
+                    ProcessStartInfo startInfo = new ProcessStartInfo
                     {
                         FileName = SourceLink,
                         UseShellExecute = true
                     };
-                    Process.Start(startInfo2);
+                    Process.Start(startInfo);
                 }
             }
         }
@@ -416,7 +415,6 @@ namespace OfficeToolPlus.Libraries.Server
 
         private string GetUpdateLog()
         {
-            string empty = string.Empty;
             using (WebClient webClient = new WebClient())
             {
                 webClient.Encoding = Encoding.UTF8;
@@ -427,7 +425,7 @@ namespace OfficeToolPlus.Libraries.Server
                 catch (Exception ex)
                 {
                     stringLogger.LogMessage(OfficeToolPlus.Libraries.StringLogger.Logger.LogLevel.Warning, "Update", "Network error: Can't get update log from server. Detail: " + ex.Message);
-                    return empty;
+                    return string.Empty;
                 }
             }
         }

@@ -68,36 +68,36 @@ namespace OfficeToolPlus.Libraries.Server
                 {
                     continue;
                 }
-                string text = string.Empty;
-                string text2 = string.Empty;
+                string language = string.Empty;
+                string uri = string.Empty;
                 using IEnumerator<XElement> enumerator = (from el in XElement.Load(new StringReader(resultStr)).Elements("Server")
                                                           select el).GetEnumerator();
                 while (enumerator.MoveNext())
                 {
-                    using (IEnumerator<XElement> enumerator3 = (from p in enumerator.Current.Elements("Language")
+                    using (IEnumerator<XElement> languages = (from p in enumerator.Current.Elements("Language")
                                                                 where p.Attribute("ID").Value.Equals(culture, StringComparison.OrdinalIgnoreCase)
                                                                 select p).GetEnumerator())
                     {
-                        while (enumerator3.MoveNext())
+                        while (languages.MoveNext())
                         {
-                            text = enumerator3.Current.Attribute("ID").Value;
+                            language = languages.Current.Attribute("ID").Value;
                         }
                     }
-                    using IEnumerator<XAttribute> enumerator4 = enumerator.Current.Attributes().GetEnumerator();
-                    while (enumerator4.MoveNext())
+                    using IEnumerator<XAttribute> attributes = enumerator.Current.Attributes().GetEnumerator();
+                    while (attributes.MoveNext())
                     {
-                        XAttribute current2 = enumerator4.Current;
-                        if (current2.Name.ToString().Equals("Fallback", StringComparison.OrdinalIgnoreCase) && string.IsNullOrEmpty(text))
+                        XAttribute attribute = attributes.Current;
+                        if (attribute.Name.ToString().Equals("Fallback", StringComparison.OrdinalIgnoreCase) && string.IsNullOrEmpty(language))
                         {
-                            text = current2.Value;
+                            language = attribute.Value;
                         }
-                        else if (current2.Name.ToString().Equals("Uri", StringComparison.OrdinalIgnoreCase))
+                        else if (attribute.Name.ToString().Equals("Uri", StringComparison.OrdinalIgnoreCase))
                         {
-                            text2 = current2.Value;
+                            uri = attribute.Value;
                         }
-                        else if (current2.Name.ToString().Equals("FileName", StringComparison.OrdinalIgnoreCase) && !string.IsNullOrEmpty(text))
+                        else if (attribute.Name.ToString().Equals("FileName", StringComparison.OrdinalIgnoreCase) && !string.IsNullOrEmpty(language))
                         {
-                            return string.Format(text2, text, current2.Value);
+                            return string.Format(uri, language, attribute.Value);
                         }
                     }
                 }
@@ -107,15 +107,15 @@ namespace OfficeToolPlus.Libraries.Server
 
         public bool GetInfo(string culture)
         {
-            string xmlString = GetLink(culture);
-            if (string.IsNullOrEmpty(xmlString))
+            string configLink = GetLink(culture);
+            if (string.IsNullOrEmpty(configLink))
             {
                 return false;
             }
             using (WebClient webClient = new WebClient())
             {
                 webClient.Encoding = Encoding.UTF8;
-                using StringReader reader = new StringReader(webClient.DownloadString(xmlString));
+                using StringReader reader = new StringReader(webClient.DownloadString(configLink));
                 XElement xElement = XElement.Load(reader);
                 using (IEnumerator<XElement> enumerator = (from temp in xElement.Elements("Notice")
                                                            select temp).GetEnumerator())
@@ -125,36 +125,36 @@ namespace OfficeToolPlus.Libraries.Server
                         NoticeContent = enumerator.Current.Element("Message").Value;
                     }
                 }
-                using (IEnumerator<XElement> enumerator3 = (from temp in xElement.Elements("AppLauncher")
+                using (IEnumerator<XElement> launchers = (from temp in xElement.Elements("AppLauncher")
                                                             select temp).GetEnumerator())
                 {
-                    while (enumerator3.MoveNext())
+                    while (launchers.MoveNext())
                     {
-                        XElement current3 = enumerator3.Current;
+                        XElement launcher = launchers.Current;
                         string appName = string.Empty;
                         string icon = string.Empty;
                         string toolTip = string.Empty;
                         string appCommand = string.Empty;
                         string appUrl = string.Empty;
-                        if (current3.Element("AppName") != null)
+                        if (launcher.Element("AppName") != null)
                         {
-                            appName = current3.Element("AppName").Value;
+                            appName = launcher.Element("AppName").Value;
                         }
-                        if (current3.Element("AppIcon") != null && Environment.OSVersion.Version != new Version(6, 3, 9600, 0))
+                        if (launcher.Element("AppIcon") != null && Environment.OSVersion.Version != new Version(6, 3, 9600, 0))
                         {
-                            icon = current3.Element("AppIcon").Value;
+                            icon = launcher.Element("AppIcon").Value;
                         }
-                        if (current3.Element("AppToolTip") != null)
+                        if (launcher.Element("AppToolTip") != null)
                         {
-                            toolTip = current3.Element("AppToolTip").Value;
+                            toolTip = launcher.Element("AppToolTip").Value;
                         }
-                        if (current3.Element("AppCommand") != null)
+                        if (launcher.Element("AppCommand") != null)
                         {
-                            appCommand = current3.Element("AppCommand").Value;
+                            appCommand = launcher.Element("AppCommand").Value;
                         }
-                        if (current3.Element("AppUrl") != null)
+                        if (launcher.Element("AppUrl") != null)
                         {
-                            appUrl = current3.Element("AppUrl").Value;
+                            appUrl = launcher.Element("AppUrl").Value;
                         }
                         LauncherDatas.Add(new LauncherData
                         {
@@ -170,16 +170,16 @@ namespace OfficeToolPlus.Libraries.Server
                 {
                     OnlineResouce = xElement.Element("Resource").Attribute("Link").Value;
                 }
-                using (IEnumerator<XElement> enumerator4 = (from temp in xElement.Elements("BackgroundImage")
+                using (IEnumerator<XElement> backgroundImages = (from temp in xElement.Elements("BackgroundImage")
                                                             select temp).GetEnumerator())
                 {
-                    while (enumerator4.MoveNext())
+                    while (backgroundImages.MoveNext())
                     {
-                        ImageLink = enumerator4.Current.Attribute("Path").Value;
-                        if (enumerator4.Current.Element("Info") != null)
+                        ImageLink = backgroundImages.Current.Attribute("Path").Value;
+                        if (backgroundImages.Current.Element("Info") != null)
                         {
-                            ImageSource = enumerator4.Current.Element("Info").Attribute("Content").Value;
-                            ImageSourceLink = enumerator4.Current.Element("Info").Attribute("Link").Value;
+                            ImageSource = backgroundImages.Current.Element("Info").Attribute("Content").Value;
+                            ImageSourceLink = backgroundImages.Current.Element("Info").Attribute("Link").Value;
                         }
                     }
                 }
