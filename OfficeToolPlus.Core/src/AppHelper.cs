@@ -39,8 +39,7 @@ namespace OfficeToolPlus.Core
             if (string.IsNullOrEmpty(resouceName)) return null;
             // get/find the current resource dictionary.
             // works like using {DynamicResource}
-            var result = Application.Current.TryFindResource(resouceName) as string;
-            return result;
+            return Application.Current.TryFindResource(resouceName) as string;
         }
 
         #region IsRTL

@@ -148,11 +148,11 @@ namespace OfficeToolPlus.Core
 
                     // Don't save changes
                     object SaveChanges = false;
-                    object o = Missing.Value;
-                    object oo = Missing.Value;
+                    object originalFormat = Missing.Value;
+                    object routeDocument = Missing.Value;
                     // The source is closed without saving, so the conversion never alters the
                     // original file.
-                    document.Close(ref SaveChanges, ref o, ref oo);
+                    document.Close(ref SaveChanges, ref originalFormat, ref routeDocument);
 
                 }
             }
@@ -166,10 +166,10 @@ namespace OfficeToolPlus.Core
                 object SaveChanges = false;
                 // Quit also takes ref arguments; SaveChanges false discards any document left open
                 // by a failed item.
-                object o = Missing.Value;
-                object oo = Missing.Value;
+                object originalFormat = Missing.Value;
+                object routeDocument = Missing.Value;
                 // Kill the process
-                app.Quit(ref SaveChanges, ref o, ref oo);
+                app.Quit(ref SaveChanges, ref originalFormat, ref routeDocument);
             }
         }
     }

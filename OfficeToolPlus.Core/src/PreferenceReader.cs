@@ -57,8 +57,8 @@ namespace OfficeToolPlus.Core
                 using var document = JsonDocument.Parse(text, options);
                 var root = document.RootElement;
                 // Unlike Load, a missing "policies" property throws here.
-                var anyItem = root.GetProperty("policies");
-                foreach (var item in anyItem.EnumerateArray())
+                var policies = root.GetProperty("policies");
+                foreach (var item in policies.EnumerateArray())
                 {
                     var jsonName = item.GetProperty("name");
                     // A policy whose name is null throws here.
@@ -88,23 +88,22 @@ namespace OfficeToolPlus.Core
         /// <returns></returns>
         private static PreferencePolicy GetPolicyBaseInfo(JsonElement element)
         {
-            var preferencePolicy = new PreferencePolicy();
+            var policy = new PreferencePolicy();
             var jsonValue = element.GetProperty("parentCategory");
             jsonValue = jsonValue.GetProperty("ref");
-            preferencePolicy.ParentCategory = jsonValue.GetString();
+            policy.ParentCategory = jsonValue.GetString();
             jsonValue = element.GetProperty("supportedOn");
             jsonValue = jsonValue.GetProperty("ref");
             // Any supportedOn ref containing "Windows7" gives version 6.1; every other ref,
             // including unknown ones, gives 6.2.
-            preferencePolicy.MinOSVersion = jsonValue.GetString().Contains("Windows7", System.StringComparison.OrdinalIgnoreCase) ? new System.Version(6, 1) : new System.Version(6, 2);
+            policy.MinOSVersion = jsonValue.GetString().Contains("Windows7", System.StringComparison.OrdinalIgnoreCase) ? new System.Version(6, 1) : new System.Version(6, 2);
             jsonValue = element.GetProperty("name");
-            preferencePolicy.Name = jsonValue.GetString();
+            policy.Name = jsonValue.GetString();
             jsonValue = element.GetProperty("displayName");
-            preferencePolicy.DisplayName = jsonValue.GetString();
+            policy.DisplayName = jsonValue.GetString();
             jsonValue = element.GetProperty("application");
-            preferencePolicy.Application = jsonValue.GetString();
+            policy.Application = jsonValue.GetString();
 
-            var policy = preferencePolicy;
             jsonValue = element.GetProperty("tags");
             foreach (var item in jsonValue.EnumerateArray())
             {
@@ -119,23 +118,22 @@ namespace OfficeToolPlus.Core
         /// </summary>
         private static PreferencePolicy GetPolicy(JsonElement element)
         {
-            var preferencePolicy = new PreferencePolicy();
+            var policy = new PreferencePolicy();
             var jsonValue = element.GetProperty("parentCategory");
             jsonValue = jsonValue.GetProperty("ref");
-            preferencePolicy.ParentCategory = jsonValue.GetString();
+            policy.ParentCategory = jsonValue.GetString();
             jsonValue = element.GetProperty("supportedOn");
             jsonValue = jsonValue.GetProperty("ref");
-            preferencePolicy.MinOSVersion = jsonValue.GetString().Contains("Windows7", System.StringComparison.OrdinalIgnoreCase) ? new System.Version(6, 1) : new System.Version(6, 2);
+            policy.MinOSVersion = jsonValue.GetString().Contains("Windows7", System.StringComparison.OrdinalIgnoreCase) ? new System.Version(6, 1) : new System.Version(6, 2);
             jsonValue = element.GetProperty("name");
-            preferencePolicy.Name = jsonValue.GetString();
+            policy.Name = jsonValue.GetString();
             jsonValue = element.GetProperty("displayName");
-            preferencePolicy.DisplayName = jsonValue.GetString();
+            policy.DisplayName = jsonValue.GetString();
             jsonValue = element.GetProperty("explainText");
-            preferencePolicy.ExplainText = jsonValue.GetString();
+            policy.ExplainText = jsonValue.GetString();
             jsonValue = element.GetProperty("application");
-            preferencePolicy.Application = jsonValue.GetString();
+            policy.Application = jsonValue.GetString();
 
-            var policy = preferencePolicy;
             jsonValue = element.GetProperty("tags");
             foreach (var item in jsonValue.EnumerateArray())
             {
