@@ -244,9 +244,9 @@ namespace OfficeToolPlus.Modules.Homepage.ViewModels
 
         private DelegateCommand<string> _navigateToPage;
 
-        public DelegateCommand<string> NavigateToPage => _navigateToPage ?? (_navigateToPage = new DelegateCommand<string>(ExecuteNavigateToDeployPage));
+        public DelegateCommand<string> NavigateToPage => _navigateToPage ?? (_navigateToPage = new DelegateCommand<string>(ExecuteNavigateToPage));
 
-        private void ExecuteNavigateToDeployPage(string parameter)
+        private void ExecuteNavigateToPage(string parameter)
         {
             if (!string.IsNullOrEmpty(parameter))
             {
