@@ -35,9 +35,9 @@ namespace OfficeToolPlus.Modules.AboutPage.ViewModels
             // format next to the assembly version.
             AppVersion = $"{System.Windows.Application.ResourceAssembly.GetName().Version} ({new DateTime(2021, 6, 23).ToShortDateString()})";
 
-            var cloudTime = DateTime.Now;
-            if (cloudTime.Year < 2021) { cloudTime = new DateTime(2021, 1, 1); };
-            AppCopyright = string.Format(AppHelper.GetString("Copyright"), cloudTime.Year.ToString());
+            var now = DateTime.Now;
+            if (now.Year < 2021) { now = new DateTime(2021, 1, 1); };
+            AppCopyright = string.Format(AppHelper.GetString("Copyright"), now.Year.ToString());
 
             ImageLink = ApplicationSettings.BackgroundPictureLink;
             ImageInformation = ApplicationSettings.BackgroundPictureInfo;
@@ -187,11 +187,11 @@ namespace OfficeToolPlus.Modules.AboutPage.ViewModels
                                 {
                                     // Applying runs off the UI thread so the dialog callback
                                     // returns at once.
-                                    applying = Task.Run((() => updater.ApplyUpdate(true)));
+                                    applying = Task.Run(() => updater.ApplyUpdate(true));
                                 }
                                 else
                                 {
-                                    applying = Task.Run((() => updater.ApplyUpdate(false)));
+                                    applying = Task.Run(() => updater.ApplyUpdate(false));
                                 }
                             });
                         });

@@ -417,13 +417,13 @@ public class DocumentConverterControlViewModel : BindableBase, INavigationAware,
     private List<FileInfo> GetFilesByPath(string path)
     {
         var files = new List<FileInfo>();
-        string[] dirs = Directory.GetFiles(path);
-        foreach (string dir in dirs)
+        string[] filePaths = Directory.GetFiles(path);
+        foreach (string filePath in filePaths)
         {
-            files.Add(new FileInfo(dir));
+            files.Add(new FileInfo(filePath));
         }
-        string[] fileNames = Directory.GetDirectories(path);
-        foreach (string dirPath in fileNames)
+        string[] subDirectories = Directory.GetDirectories(path);
+        foreach (string dirPath in subDirectories)
         {
             files.AddRange(GetFilesByPath(dirPath));
         }

@@ -179,16 +179,16 @@ namespace OfficeToolPlus.Modules.Downloader.ViewModels
                     }
                 }
             }
-            if (navigationContext.Parameters["engine"] is DownloadEngine thunder)
+            if (navigationContext.Parameters["engine"] is DownloadEngine downloadEngine)
             {
-                engine = thunder;
+                engine = downloadEngine;
             }
             if (navigationContext.Parameters["proxy"] is DownloadProxyInfo proxyInfo)
             {
                 proxy = proxyInfo;
             }
 
-            // The flag is set here and never cleared in the shown code, so later navigations only
+            // The flag is set here and never cleared, so later navigations only
             // extend the queue.
             if (!isDownloading)
             {
@@ -446,7 +446,7 @@ namespace OfficeToolPlus.Modules.Downloader.ViewModels
                             {
                                 // total is used as a divisor; with a total of 0 the double
                                 // division gives infinity or NaN, not an exception.
-                                DownloadStatus = $"{AppHelper.GetString("DownloadDownloading")}  {(double)(current * 1d / total):P}";
+                                DownloadStatus = $"{AppHelper.GetString("DownloadDownloading")}  {current * 1d / total:P}";
                                 ProgressValue = current * 1d / total;
                                 DownloadPercentage = current * 100d / total;
                                 DownloadFileSize = UnitConverter.ConvertSize(current) + " / " + UnitConverter.ConvertSize(total);

@@ -9,7 +9,7 @@ namespace OfficeToolPlus.Modules.PopInputDialog.ViewModels
     {
         private readonly IRegionManager _regionManager;
 
-        private InputData _notifyData;
+        private InputData _inputData;
         private string _inputValue;
         private bool _isFocused;
 
@@ -52,8 +52,8 @@ namespace OfficeToolPlus.Modules.PopInputDialog.ViewModels
 
         public InputData InputData
         {
-            get => _notifyData;
-            set => SetProperty(ref _notifyData, value);
+            get => _inputData;
+            set => SetProperty(ref _inputData, value);
         }
 
         public string InputValue
