@@ -9,7 +9,6 @@ using System.Media;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using MessageIcon = OfficeToolPlus.Core.Events.PopMessage.PopMessageIcon;
 
 namespace OfficeToolPlus.Modules.Notification.ViewModels
 {
@@ -43,15 +42,15 @@ namespace OfficeToolPlus.Modules.Notification.ViewModels
                 // Information messages are added with no sound.
                 switch (message.MessageKind)
                 {
-                    case MessageIcon.Error:
+                    case PopMessageIcon.Error:
                         SystemSounds.Hand.Play();
                         break;
 
-                    case MessageIcon.Warning:
+                    case PopMessageIcon.Warning:
                         SystemSounds.Exclamation.Play();
                         break;
 
-                    case MessageIcon.Success:
+                    case PopMessageIcon.Success:
                         SystemSounds.Asterisk.Play();
                         break;
                 }
@@ -59,7 +58,7 @@ namespace OfficeToolPlus.Modules.Notification.ViewModels
 
             // Only information and success messages close themselves. Errors and warnings stay
             // until the user closes them.
-            if (message.MessageKind == MessageIcon.Info || message.MessageKind == MessageIcon.Success)
+            if (message.MessageKind == PopMessageIcon.Info || message.MessageKind == PopMessageIcon.Success)
             {
                 ScheduleToRemove(message);
             }

@@ -3,7 +3,6 @@ using System.Windows;
 using OfficeToolPlus.Libraries.Office.Preference;
 using OfficeToolPlus.Core.Base;
 using OfficeToolPlus.Core.Base.Preference;
-using InputKind = OfficeToolPlus.Core.Base.InputType;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Regions;
@@ -67,18 +66,18 @@ namespace OfficeToolPlus.Modules.PreferenceEditor.ViewModels
                 PreferenceData = preference;
                 switch (preference.InputType)
                 {
-                    case InputKind.CheckBox:
+                    case InputType.CheckBox:
                         PreferenceCaption = null;
                         PreferenceCheckBoxVisibility = Visibility.Visible;
                         break;
-                    case InputKind.TextBox:
-                        // The null-forgiving casts assume InputData matches InputKind. A mismatch
+                    case InputType.TextBox:
+                        // The null-forgiving casts assume InputData matches InputType. A mismatch
                         // throws a NullReferenceException here.
                         PreferenceCaption = (preference.InputData as TextBoxType)!.Caption;
                         PreferenceStringMaxValue = (preference.InputData as TextBoxType)!.MaxLength;
                         PreferenceTextBoxVisibility = Visibility.Visible;
                         break;
-                    case InputKind.Slider:
+                    case InputType.Slider:
                         PreferenceCaption = (preference.InputData as SliderType)!.Caption;
                         // The slider starts at MinValue rather than at any value that is currently
                         // set.
@@ -87,7 +86,7 @@ namespace OfficeToolPlus.Modules.PreferenceEditor.ViewModels
                         PreferenceSliderMaxValue = (preference.InputData as SliderType)!.MaxValue;
                         PreferenceSliderVisibility = Visibility.Visible;
                         break;
-                    case InputKind.DropdownList:
+                    case InputType.DropdownList:
                         // Only the first dropdown item starts selected, so the combo box opens
                         // with an entry already picked.
                         bool isSelected = true;
@@ -246,24 +245,24 @@ namespace OfficeToolPlus.Modules.PreferenceEditor.ViewModels
 
             switch (PreferenceData.InputType)
             {
-                case InputKind.CheckBox:
+                case InputType.CheckBox:
                     preference.Key = PreferenceData.Key;
                     preference.Name = PreferenceData.ValueName;
                     // The unchecked state still writes DisableValue rather than leaving the value
                     // unset. Only Reset sends a null Value.
                     preference.Value = PreferenceCheckValue ? (PreferenceData.InputData as CheckBoxType)!.EnableValue.ToString() : (PreferenceData.InputData as CheckBoxType)!.DisableValue.ToString();
                     break;
-                case InputKind.TextBox:
+                case InputType.TextBox:
                     preference.Key = PreferenceData.Key;
                     preference.Name = (PreferenceData.InputData as TextBoxType)!.ValueName;
                     preference.Value = PreferenceStringValue;
                     break;
-                case InputKind.Slider:
+                case InputType.Slider:
                     preference.Key = PreferenceData.Key;
                     preference.Name = (PreferenceData.InputData as SliderType)!.ValueName;
                     preference.Value = PreferenceSliderValue.ToString();
                     break;
-                case InputKind.DropdownList:
+                case InputType.DropdownList:
                     preference.Key = PreferenceData.Key;
                     preference.Name = (PreferenceData.InputData as DropdownListType)!.ValueName;
                     // Uses the selected item's Tag, which holds the item value rather than its
